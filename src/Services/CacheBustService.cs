@@ -66,11 +66,14 @@ public class CacheBustService(IWebHostEnvironment environment, IConfiguration co
 
         var baseFolder = _environment.WebRootPath;
 
+        // The query is no part of the file name: "/css/a.css?x=1" takes the time of /css/a.css.
+        var filePart = rootRelativePath.Split('?')[0];
+
         // A leading slash is dropped because Path.Combine would otherwise return the rooted path
         // and ignore the web root.
-        var filePath = rootRelativePath.StartsWith("/")
-            ? Path.Combine(baseFolder, rootRelativePath.Substring(1))
-            : Path.Combine(baseFolder, rootRelativePath);
+        var filePath = filePart.StartsWith("/")
+            ? Path.Combine(baseFolder, filePart.Substring(1))
+            : Path.Combine(baseFolder, filePart);
 
         if (!File.Exists(filePath))
         {
