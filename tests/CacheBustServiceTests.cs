@@ -17,9 +17,9 @@ public class CacheBustServiceTests : IDisposable
 
     public void Dispose() => Directory.Delete(_webRoot, true);
 
-    private CacheBustService Service(string enabled, string mode)
+    internal static CacheBustService Service(string webRoot, string enabled, string mode)
     {
-        var environment = WebApplication.CreateBuilder(new WebApplicationOptions { WebRootPath = _webRoot }).Environment;
+        var environment = WebApplication.CreateBuilder(new WebApplicationOptions { WebRootPath = webRoot }).Environment;
         var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
         {
             ["DormeTix.CacheBust:Enabled"] = enabled,
@@ -33,7 +33,7 @@ public class CacheBustServiceTests : IDisposable
     [Fact]
     public void PathModeStampsTheLastFolder()
     {
-        var service = Service("true", "path");
+        var service = Service(_webRoot, "true", "path");
 
         Assert.Equal($"/css/v-{Ticks("css/site.css")}/site.css", service.FingerPrint("/css/site.css"));
         Assert.Equal($"/v-{Ticks("site.css")}/site.css", service.FingerPrint("/site.css"));
@@ -42,7 +42,7 @@ public class CacheBustServiceTests : IDisposable
     [Fact]
     public void QueryModeAddsOrExtendsTheQuery()
     {
-        var service = Service("true", "query");
+        var service = Service(_webRoot, "true", "query");
         var ticks = Ticks("css/site.css");
 
         Assert.Equal($"/css/site.css?v={ticks}", service.FingerPrint("/css/site.css"));
@@ -54,13 +54,13 @@ public class CacheBustServiceTests : IDisposable
     [InlineData("false", "path", "/css/missing.css")]
     public void OtherModeOrDisabledLeavesTheAddress(string enabled, string mode, string path)
     {
-        Assert.Equal(path, Service(enabled, mode).FingerPrint(path));
+        Assert.Equal(path, Service(_webRoot, enabled, mode).FingerPrint(path));
     }
 
     [Fact]
     public void MissingFileThrows()
     {
-        var ex = Assert.Throws<FileNotFoundException>(() => Service("true", "path").FingerPrint("/css/missing.css"));
+        var ex = Assert.Throws<FileNotFoundException>(() => Service(_webRoot, "true", "path").FingerPrint("/css/missing.css"));
 
         Assert.Equal("File not found '/css/missing.css'", ex.Message);
     }
