@@ -37,6 +37,7 @@ public class CacheBustServiceTests : IDisposable
 
         Assert.Equal($"/css/v-{Ticks("css/site.css")}/site.css", service.FingerPrint("/css/site.css"));
         Assert.Equal($"/v-{Ticks("site.css")}/site.css", service.FingerPrint("/site.css"));
+        Assert.Equal($"/v-{Ticks("site.css")}/site.css", service.FingerPrint("site.css"));
     }
 
     [Fact]

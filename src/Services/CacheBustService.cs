@@ -87,8 +87,8 @@ public class CacheBustService(IWebHostEnvironment environment, IConfiguration co
         if (_cacheBustOptions.Mode == "path")
         {
             var lastSlashIndex = rootRelativePath.LastIndexOf('/');
-            // Index 0 means the only slash is the leading one, so the stamp goes in front:
-            // "/site.css" becomes "/v-<ticks>/site.css".
+            // Index 0 means the only slash is the leading one, and -1 a bare file name; either way
+            // the stamp goes in front: "/site.css" and "site.css" become "/v-<ticks>/site.css".
             if (lastSlashIndex > 0)
             {
                 // This branch returns before Add, so paths with a folder are recomputed on every
@@ -96,7 +96,7 @@ public class CacheBustService(IWebHostEnvironment environment, IConfiguration co
                 return rootRelativePath.Insert(lastSlashIndex, $"/v-{date.Ticks}");
             }
 
-            actualPath = $"/v-{date.Ticks}{rootRelativePath}";
+            actualPath = $"/v-{date.Ticks}/{rootRelativePath.TrimStart('/')}";
         }
 
         if (_cacheBustOptions.Mode == "query")
