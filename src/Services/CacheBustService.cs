@@ -21,7 +21,7 @@ public class CacheBustService(IWebHostEnvironment environment, IConfiguration co
     /// </summary>
     private readonly Dictionary<string, object> _cache = [];
     private readonly IWebHostEnvironment _environment = environment;
-    private readonly CacheBustOptions _cacheBustOptions = configuration.GetSection($"{CacheBustOptions.SectionName}")
+    private readonly CacheBustOptions _cacheBustOptions = configuration.GetSection(CacheBustOptions.SectionName)
                                                                        .Get<CacheBustOptions>()
                                                           ?? new CacheBustOptions();
 
@@ -82,7 +82,7 @@ public class CacheBustService(IWebHostEnvironment environment, IConfiguration co
 
         // Local-time last write; Ticks gives a long number, e.g. "/css/site.css" becomes
         // "/css/v-638712345678901234/site.css".
-        var date = System.IO.File.GetLastWriteTime(filePath);
+        var date = File.GetLastWriteTime(filePath);
 
         if (_cacheBustOptions.Mode == "path")
         {
